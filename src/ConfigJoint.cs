@@ -89,8 +89,7 @@ public class ConfigJoint : MonoBehaviour
     {
         joint.connectedBody = connectedBody;
         joint.anchor = anchor;
-        // Both anchors take the same local value; the connectedAnchor field is not applied.
-        joint.connectedAnchor = anchor;
+        joint.connectedAnchor = connectedAnchor;
     }
 
     void LockMotion()

@@ -36,7 +36,7 @@ public class MapBuilder : MonoBehaviour
 
 	private void Start()
 	{
-		MapDirectory = Application.persistentDataPath + "/Projects/Maps/" + PlayerPrefs.GetString("CurrentMap");
+		MapDirectory = Application.persistentDataPath + "/GoreBox/Maps/" + PlayerPrefs.GetString("CurrentMap");
 		StartCoroutine(ReadMap());
 	}
 
