@@ -13,6 +13,9 @@ public abstract class SceneTest : IDisposable
 {
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "scene-test-" + Guid.NewGuid());
 
+    /// <summary>A 2x1 PNG: an opaque red pixel, then a transparent one.</summary>
+    protected static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAYAAAD0In+KAAAADUlEQVR4nGP4z8AARgAO+gL+9R5MqQAAAABJRU5ErkJggg==");
+
     protected SceneTest()
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);

@@ -154,7 +154,7 @@ namespace UnityEngine
         static float Degrees(double radians)
         {
             double d = Math.Round(radians * 180 / Math.PI, 4) % 360;
-            return (float)(d < 0 ? d + 360 : d);
+            return (float)(d < 0 ? d + 360 : d + 0.0);
         }
 
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
