@@ -85,7 +85,11 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        public static float Angle(Quaternion a, Quaternion b) => (float)(2 * Math.Acos(Math.Min(Math.Abs(Dot(a, b)), 1f)) * 180 / Math.PI);
+        public static float Angle(Quaternion a, Quaternion b)
+        {
+            Quaternion d = Inverse(a) * b;
+            return (float)(2 * Math.Atan2(Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z), Math.Abs(d.w)) * 180 / Math.PI);
+        }
 
         public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
         {
