@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
     }
 
     public struct Vector3
@@ -160,8 +159,6 @@ namespace UnityEngine
             double d = Math.Round(radians * 180 / Math.PI, 4) % 360;
             return (float)(d < 0 ? d + 360 : d + 0.0);
         }
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }
 
     public struct Color

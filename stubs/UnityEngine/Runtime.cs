@@ -55,7 +55,7 @@ namespace UnityEngine
         public RangeAttribute(float min, float max) { }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Q = 113, R = 114, F12 = 293, Mouse0 = 323, Mouse1 = 324 }
+    public enum KeyCode { None = 0, Q = 113, R = 114, F12 = 293, Mouse0 = 323, Mouse1 = 324 }
 
     public enum CursorLockMode { None, Locked, Confined }
 
