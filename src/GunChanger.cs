@@ -43,7 +43,7 @@ public class GunChanger : MonoBehaviour
 	public void NextWeapon()
 	{
 		// No wrap-around: at the last entry this does nothing.
-		if (id != Objects.Length - 1)
+		if (id < Objects.Length - 1)
 		{
 			id++;
 			GameObject[] objects = Objects;

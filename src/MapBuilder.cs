@@ -98,7 +98,7 @@ public class MapBuilder : MonoBehaviour
 			{
 				continue;
 			}
-			StreamReader streamReader = new StreamReader(fileInfo2.FullName);
+			using StreamReader streamReader = new StreamReader(fileInfo2.FullName);
 			string text = streamReader.ReadLine();
 			// The first line of each root .txt file picks its kind. Empty files and other kinds
 			// are skipped.
@@ -168,7 +168,7 @@ public class MapBuilder : MonoBehaviour
 			{
 				continue;
 			}
-			StreamReader inp_stm = new StreamReader(fileInfo3.FullName);
+			using StreamReader inp_stm = new StreamReader(fileInfo3.FullName);
 			string text2 = inp_stm.ReadLine();
 			if (text2 != null)
 			{

@@ -23,6 +23,7 @@ public class MapLoader : MonoBehaviour
 	private void OnEnable()
 	{
 		CustomMaps.Clear();
+		MapNames.Clear();
 		// An empty path falls back to the default Maps folder.
 		if (MapDirectory == "")
 		{

@@ -22,7 +22,7 @@ public class NewsLoader : MonoBehaviour
     public IEnumerator Check()
     {
         _text.text = "Loading...";
-        WWW www = new WWW(URL);
+        using WWW www = new WWW(URL);
         yield return www;
         if (www.error != null)
         {
