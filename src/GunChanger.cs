@@ -19,13 +19,12 @@ public class GunChanger : MonoBehaviour
 	{
 		// Without a saved value, DefaultValue picks the object, matched by GameObject name.
 		Debug.Log(PlayerPrefs.GetString(Type, DefaultValue));
-		GameObject[] objects = Objects;
-		foreach (GameObject gameObject in objects)
+		foreach (GameObject obj in Objects)
 		{
-			if (gameObject.name == PlayerPrefs.GetString(Type, DefaultValue))
+			if (obj.name == PlayerPrefs.GetString(Type, DefaultValue))
 			{
 				done = true;
-				gameObject.SetActive(value: true);
+				obj.SetActive(true);
 			}
 			else
 			{
@@ -35,7 +34,7 @@ public class GunChanger : MonoBehaviour
 				{
 					id++;
 				}
-				gameObject.SetActive(value: false);
+				obj.SetActive(false);
 			}
 		}
 	}
@@ -46,17 +45,16 @@ public class GunChanger : MonoBehaviour
 		if (id < Objects.Length - 1)
 		{
 			id++;
-			GameObject[] objects = Objects;
-			foreach (GameObject gameObject in objects)
+			foreach (GameObject obj in Objects)
 			{
-				if (gameObject == Objects[id])
+				if (obj == Objects[id])
 				{
-					gameObject.SetActive(value: true);
-					PlayerPrefs.SetString(Type, gameObject.name);
+					obj.SetActive(true);
+					PlayerPrefs.SetString(Type, obj.name);
 				}
 				else
 				{
-					gameObject.SetActive(value: false);
+					obj.SetActive(false);
 				}
 			}
 		}
@@ -68,17 +66,16 @@ public class GunChanger : MonoBehaviour
 		if (id != 0)
 		{
 			id--;
-			GameObject[] objects = Objects;
-			foreach (GameObject gameObject in objects)
+			foreach (GameObject obj in Objects)
 			{
-				if (gameObject == Objects[id])
+				if (obj == Objects[id])
 				{
-					gameObject.SetActive(value: true);
-					PlayerPrefs.SetString(Type, gameObject.name);
+					obj.SetActive(true);
+					PlayerPrefs.SetString(Type, obj.name);
 				}
 				else
 				{
-					gameObject.SetActive(value: false);
+					obj.SetActive(false);
 				}
 			}
 		}
