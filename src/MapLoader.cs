@@ -30,19 +30,17 @@ public class MapLoader : MonoBehaviour
 			MapDirectory = Application.persistentDataPath + "/GoreBox/Maps";
 		}
 		DirectoryInfo directoryInfo = new DirectoryInfo(MapDirectory);
-		int i = directoryInfo.GetDirectories().Length;
 		data = directoryInfo.GetDirectories();
-		Debug.Log(i);
-		DirectoryInfo[] array = data;
+		Debug.Log(data.Length);
 		// Every subfolder becomes one list entry, which receives the folder's full path.
-		foreach (DirectoryInfo directoryInfo2 in array)
+		foreach (DirectoryInfo mapFolder in data)
 		{
-			MapNames.Add(directoryInfo2.Name);
-			GameObject gameObject = Object.Instantiate(MapObject);
+			MapNames.Add(mapFolder.Name);
+			GameObject entry = Instantiate(MapObject);
 			// Setting parent this way keeps the entry's world position.
-			gameObject.transform.parent = Content;
-			gameObject.GetComponent<MapObject>().Directory = directoryInfo2.FullName;
-			CustomMaps.Add(gameObject);
+			entry.transform.parent = Content;
+			entry.GetComponent<MapObject>().Directory = mapFolder.FullName;
+			CustomMaps.Add(entry);
 		}
 	}
 
@@ -51,7 +49,7 @@ public class MapLoader : MonoBehaviour
 		// The destroyed entries stay in CustomMaps until the next OnEnable clears it.
 		foreach (GameObject CustomMap in CustomMaps)
 		{
-			Object.Destroy(CustomMap);
+			Destroy(CustomMap);
 		}
 	}
 }
