@@ -58,13 +58,11 @@ public class MapBuilder : MonoBehaviour
 		}
 		Debug.Log(MapDirectory + "/GFX");
 		// The GFX and Assets subfolders must exist, or GetFiles throws DirectoryNotFoundException.
-		DirectoryInfo directory = new DirectoryInfo(MapDirectory + "/GFX");
-		int num = directory.GetFiles().Length;
-		data = directory.GetFiles();
-		Debug.Log(num);
+		DirectoryInfo gfxDirectory = new DirectoryInfo(MapDirectory + "/GFX");
+		data = gfxDirectory.GetFiles();
+		Debug.Log(data.Length);
 		yield return new WaitForEndOfFrame();
-		FileInfo[] array = data;
-		foreach (FileInfo fileInfo in array)
+		foreach (FileInfo fileInfo in data)
 		{
 			if (fileInfo.Extension == ".png")
 			{
@@ -72,10 +70,10 @@ public class MapBuilder : MonoBehaviour
 				Debug.Log("Seeking " + fileInfo.FullName);
 				if (File.Exists(fileInfo.FullName))
 				{
-					byte[] data = File.ReadAllBytes(fileInfo.FullName);
+					byte[] bytes = File.ReadAllBytes(fileInfo.FullName);
 					// The 2x2 size is a placeholder. LoadImage resizes the texture to the PNG.
 					texture2D = new Texture2D(2, 2);
-					texture2D.LoadImage(data);
+					texture2D.LoadImage(bytes);
 					// The name drops the four-character extension, so "wall.png" becomes "wall",
 					// matching a cube's texture line.
 					texture2D.name = fileInfo.Name.Remove(fileInfo.Name.Length - 4);
@@ -86,19 +84,17 @@ public class MapBuilder : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 		}
 		Debug.Log(MapDirectory);
-		DirectoryInfo directory2 = new DirectoryInfo(MapDirectory);
-		int num2 = directory2.GetFiles().Length;
-		data = directory2.GetFiles();
-		Debug.Log(num2);
+		DirectoryInfo rootDirectory = new DirectoryInfo(MapDirectory);
+		data = rootDirectory.GetFiles();
+		Debug.Log(data.Length);
 		yield return new WaitForEndOfFrame();
-		FileInfo[] array2 = data;
-		foreach (FileInfo fileInfo2 in array2)
+		foreach (FileInfo fileInfo in data)
 		{
-			if (!(fileInfo2.Extension == ".txt"))
+			if (fileInfo.Extension != ".txt")
 			{
 				continue;
 			}
-			using StreamReader streamReader = new StreamReader(fileInfo2.FullName);
+			using StreamReader streamReader = new StreamReader(fileInfo.FullName);
 			string text = streamReader.ReadLine();
 			// The first line of each root .txt file picks its kind. Empty files and other kinds
 			// are skipped.
@@ -113,19 +109,19 @@ public class MapBuilder : MonoBehaviour
 				text = streamReader.ReadLine();
 				// A missing or unparsable line leaves its value at 0. The six lines are position
 				// x,y,z, then Euler rotation x,y,z.
-				float.TryParse(text, out var result);
+				float.TryParse(text, out var posX);
 				text = streamReader.ReadLine();
-				float.TryParse(text, out var result2);
+				float.TryParse(text, out var posY);
 				text = streamReader.ReadLine();
-				float.TryParse(text, out var result3);
+				float.TryParse(text, out var posZ);
 				text = streamReader.ReadLine();
-				float.TryParse(text, out var result4);
+				float.TryParse(text, out var rotX);
 				text = streamReader.ReadLine();
-				float.TryParse(text, out var result5);
+				float.TryParse(text, out var rotY);
 				text = streamReader.ReadLine();
-				float.TryParse(text, out var result6);
-				SpawnObject.transform.position = new Vector3(result, result2, result3);
-				SpawnObject.transform.rotation = Quaternion.Euler(result4, result5, result6);
+				float.TryParse(text, out var rotZ);
+				SpawnObject.transform.position = new Vector3(posX, posY, posZ);
+				SpawnObject.transform.rotation = Quaternion.Euler(rotX, rotY, rotZ);
 				break;
 			}
 			case "Properties":
@@ -133,46 +129,44 @@ public class MapBuilder : MonoBehaviour
 				// Layout: gravity x,y,z, ambient grey level, sun intensity, skybox exposure,
 				// skybox index.
 				text = streamReader.ReadLine();
-				float.TryParse(text, out var result7);
+				float.TryParse(text, out var gravityX);
 				text = streamReader.ReadLine();
-				float.TryParse(text, out var result8);
+				float.TryParse(text, out var gravityY);
 				text = streamReader.ReadLine();
-				float.TryParse(text, out var result9);
-				Physics.gravity = new Vector3(result7, result8, result9);
+				float.TryParse(text, out var gravityZ);
+				Physics.gravity = new Vector3(gravityX, gravityY, gravityZ);
 				text = streamReader.ReadLine();
-				float.TryParse(text, out var result10);
+				float.TryParse(text, out var ambient);
 				text = streamReader.ReadLine();
-				float.TryParse(text, out var result11);
+				float.TryParse(text, out var sunIntensity);
 				text = streamReader.ReadLine();
-				float.TryParse(text, out var result12);
+				float.TryParse(text, out var exposure);
 				text = streamReader.ReadLine();
 				// The index must be valid for Skyboxes. RenderSettings.sun must also be set.
-				int.TryParse(text, out var result13);
-				RenderSettings.ambientLight = new Color(result10, result10, result10);
-				RenderSettings.sun.intensity = result11;
-				RenderSettings.skybox = Skyboxes[result13];
-				RenderSettings.skybox.SetFloat("_Exposure", result12);
+				int.TryParse(text, out var skybox);
+				RenderSettings.ambientLight = new Color(ambient, ambient, ambient);
+				RenderSettings.sun.intensity = sunIntensity;
+				RenderSettings.skybox = Skyboxes[skybox];
+				RenderSettings.skybox.SetFloat("_Exposure", exposure);
 				break;
 			}
 			}
 		}
-		DirectoryInfo directory3 = new DirectoryInfo(MapDirectory + "/Assets");
-		int num3 = directory3.GetFiles().Length;
-		data = directory3.GetFiles();
-		Debug.Log(num3);
+		DirectoryInfo assetsDirectory = new DirectoryInfo(MapDirectory + "/Assets");
+		data = assetsDirectory.GetFiles();
+		Debug.Log(data.Length);
 		yield return new WaitForEndOfFrame();
-		FileInfo[] array3 = data;
-		foreach (FileInfo fileInfo3 in array3)
+		foreach (FileInfo fileInfo in data)
 		{
-			if (!(fileInfo3.Extension == ".txt"))
+			if (fileInfo.Extension != ".txt")
 			{
 				continue;
 			}
-			using StreamReader inp_stm = new StreamReader(fileInfo3.FullName);
-			string text2 = inp_stm.ReadLine();
-			if (text2 != null)
+			using StreamReader streamReader = new StreamReader(fileInfo.FullName);
+			string text = streamReader.ReadLine();
+			if (text != null)
 			{
-				switch (text2)
+				switch (text)
 				{
 				case "Cube":
 				{
@@ -180,86 +174,86 @@ public class MapBuilder : MonoBehaviour
 					// smoothness, metallic, visible, one unread line, collider, physics, one
 					// trailing line.
 					GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result14);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result15);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result16);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result17);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result18);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result19);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result20);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result21);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result22);
-					cube.transform.position = new Vector3(result14, result15, result16);
-					cube.transform.rotation = Quaternion.Euler(result17, result18, result19);
-					cube.transform.localScale = new Vector3(result20, result21, result22);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var posX);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var posY);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var posZ);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var rotX);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var rotY);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var rotZ);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var scaleX);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var scaleY);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var scaleZ);
+					cube.transform.position = new Vector3(posX, posY, posZ);
+					cube.transform.rotation = Quaternion.Euler(rotX, rotY, rotZ);
+					cube.transform.localScale = new Vector3(scaleX, scaleY, scaleZ);
 					yield return new WaitForEndOfFrame();
-					text2 = inp_stm.ReadLine();
+					text = streamReader.ReadLine();
 					cube.GetComponent<Renderer>().material = mat;
 					// If several textures share the name, the last one wins. Reading .material
 					// gives this cube its own copy, so mat itself is unchanged.
 					foreach (Texture2D mapTexture in MapTextures)
 					{
-						if (mapTexture.name == text2)
+						if (mapTexture.name == text)
 						{
 							cube.GetComponent<Renderer>().material.mainTexture = mapTexture;
 						}
 					}
 					yield return new WaitForEndOfFrame();
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result23);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result24);
-					cube.GetComponent<Renderer>().material.mainTextureScale = new Vector2(result23, result24);
-					Renderer component = cube.GetComponent<Renderer>();
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result25);
-					component.material.SetFloat("_Smoothness", result25);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result27);
-					component.material.SetFloat("_Metallic", result27);
-					text2 = inp_stm.ReadLine();
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var tilingX);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var tilingY);
+					cube.GetComponent<Renderer>().material.mainTextureScale = new Vector2(tilingX, tilingY);
+					Renderer renderer = cube.GetComponent<Renderer>();
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var smoothness);
+					renderer.material.SetFloat("_Smoothness", smoothness);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var metallic);
+					renderer.material.SetFloat("_Metallic", metallic);
+					text = streamReader.ReadLine();
 					// Only the exact text "True" enables it. Any other text disables it.
-					component.enabled = ((text2 == "True") ? true : false);
-					text2 = inp_stm.ReadLine();
-					text2 = inp_stm.ReadLine();
-					cube.GetComponent<Collider>().enabled = ((text2 == "True") ? true : false);
-					text2 = inp_stm.ReadLine();
-					if (text2 == "True")
+					renderer.enabled = text == "True";
+					text = streamReader.ReadLine();
+					text = streamReader.ReadLine();
+					cube.GetComponent<Collider>().enabled = text == "True";
+					text = streamReader.ReadLine();
+					if (text == "True")
 					{
 						// Mass scales with size, e.g. scale (1,2,3) gives (1+2+3)*5 = 30.
 						cube.AddComponent<Rigidbody>().mass = (cube.transform.localScale.x + cube.transform.localScale.y + cube.transform.localScale.z) * 5f;
 					}
-					text2 = inp_stm.ReadLine();
+					text = streamReader.ReadLine();
 					break;
 				}
 				case "NPC":
 				{
-					GameObject gameObject = Object.Instantiate(NpcPrefab);
+					GameObject npc = Instantiate(NpcPrefab);
 					// The NPC is named after its file without ".txt".
-					gameObject.transform.name = fileInfo3.Name.Remove(fileInfo3.Name.Length - 4);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result26);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result27);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result28);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result29);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result30);
-					text2 = inp_stm.ReadLine();
-					float.TryParse(text2, out var result31);
-					gameObject.transform.position = new Vector3(result26, result27, result28);
-					gameObject.transform.rotation = Quaternion.Euler(result29, result30, result31);
+					npc.transform.name = fileInfo.Name.Remove(fileInfo.Name.Length - 4);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var posX);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var posY);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var posZ);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var rotX);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var rotY);
+					text = streamReader.ReadLine();
+					float.TryParse(text, out var rotZ);
+					npc.transform.position = new Vector3(posX, posY, posZ);
+					npc.transform.rotation = Quaternion.Euler(rotX, rotY, rotZ);
 					yield return new WaitForEndOfFrame();
 					break;
 				}
@@ -268,11 +262,11 @@ public class MapBuilder : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 		}
 		yield return new WaitForSeconds(1f);
-		LoadCam.SetActive(value: false);
+		LoadCam.SetActive(false);
 		// The player rig is placed at spawnPoint only after every asset has loaded and a
 		// one-second pause has passed.
-		GameObject gameObject2 = Object.Instantiate(GameMaster);
-		gameObject2.transform.position = spawnPoint.transform.position;
-		gameObject2.transform.rotation = spawnPoint.transform.rotation;
+		GameObject player = Instantiate(GameMaster);
+		player.transform.position = spawnPoint.transform.position;
+		player.transform.rotation = spawnPoint.transform.rotation;
 	}
 }
