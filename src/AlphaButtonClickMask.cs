@@ -15,7 +15,7 @@ public class AlphaButtonClickMask : MonoBehaviour, ICanvasRaycastFilter
 
         //check that this component will actually work: we need a readable Texture2D
         Texture2D _texture = _image.sprite.texture;
-        bool _success = false;
+        bool _failed = false;
 
         if (_texture != null) 
         {
@@ -28,17 +28,15 @@ public class AlphaButtonClickMask : MonoBehaviour, ICanvasRaycastFilter
             catch (UnityException e) 
             {
                 Debug.LogError(e.Message);
-                // The flag is set on failure, not success, so the error below is logged only when
-                // the check fails.
-                _success = true;
+                _failed = true;
             }
         }
         else 
         {
-            _success = true;
+            _failed = true;
         }
 
-        if (_success) 
+        if (_failed) 
         {
             Debug.LogError("This script need an Image with a readbale Texture2D to work.");
         }
