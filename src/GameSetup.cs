@@ -47,8 +47,8 @@ public class GameSetup : MonoBehaviour
 
     public void ClearDecals()
     {
-        GameObject[] blood = GameObject.FindGameObjectsWithTag("Decal");
-        StartCoroutine(DestroyObjects(blood));
+        GameObject[] decals = GameObject.FindGameObjectsWithTag("Decal");
+        StartCoroutine(DestroyObjects(decals));
     }
 
     private void Update()
