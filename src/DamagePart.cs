@@ -82,15 +82,15 @@ public class DamagePart : MonoBehaviour
                 BoundLimb.bleedDelay = 0;
                 BoundLimb.StartCoroutine("Bleed");
 
-                JointDrive drivee = new JointDrive();
+                JointDrive drive = new JointDrive();
 
                 // Zero spring removes the parent limb's animation drive so it hangs loose.
-                drivee.positionSpring = 0;
+                drive.positionSpring = 0;
 
                 if (BoundLimb.CJ != null)
                 {
-                    BoundLimb.CJ.angularYZDrive = drivee;
-                    BoundLimb.CJ.angularXDrive = drivee;
+                    BoundLimb.CJ.angularYZDrive = drive;
+                    BoundLimb.CJ.angularXDrive = drive;
                 }
             }
             StartCoroutine(Bleed());
@@ -144,11 +144,11 @@ public class DamagePart : MonoBehaviour
 
             if (CJ != null)
             {
-                JointDrive drivee = new JointDrive();
-                drivee.positionSpring = 0;
+                JointDrive drive = new JointDrive();
+                drive.positionSpring = 0;
 
-                CJ.angularXDrive = drivee;
-                CJ.angularYZDrive = drivee;
+                CJ.angularXDrive = drive;
+                CJ.angularYZDrive = drive;
 
                 if (breakable)
                 {
@@ -191,11 +191,11 @@ public class DamagePart : MonoBehaviour
 
             if (CJ != null)
             {
-                JointDrive drivee = new JointDrive();
-                drivee.positionSpring = 0;
+                JointDrive drive = new JointDrive();
+                drive.positionSpring = 0;
 
-                CJ.angularXDrive = drivee;
-                CJ.angularYZDrive = drivee;
+                CJ.angularXDrive = drive;
+                CJ.angularYZDrive = drive;
             }
 
             if (collapseOnBreak)
@@ -399,15 +399,15 @@ public class DamagePart : MonoBehaviour
         // Delay grows as blood runs low; with half the starting blood the delay doubles.
         yield return new WaitForSeconds(bleedDelay / (Host.BloodML / Host.startBlood) + bleedSpawnDelay);
 
-        Quaternion quat = Quaternion.LookRotation(Vector3.down);
-        Quaternion quat2 = UnityEngine.Random.rotation;
+        Quaternion direction = Quaternion.LookRotation(Vector3.down);
+        Quaternion randomSpread = UnityEngine.Random.rotation;
 
         // Tilts the downward ray by up to 5 degrees so drops scatter.
-        quat = Quaternion.RotateTowards(quat,quat2,UnityEngine.Random.Range(0f,5f));
+        direction = Quaternion.RotateTowards(direction,randomSpread,UnityEngine.Random.Range(0f,5f));
 
         //casting ray from limb to ground
         RaycastHit hit;
-        if (Physics.Raycast(transform.position, quat*Vector3.forward, out hit, 100,Host.BleedMask))
+        if (Physics.Raycast(transform.position, direction*Vector3.forward, out hit, 100,Host.BleedMask))
         {        
             //if surface is eligible to get blood, spawning decal
             if (hit.collider != null && hit.transform.tag != "Blood")
