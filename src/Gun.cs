@@ -154,7 +154,7 @@ public class Gun : MonoBehaviour
             AS.PlayOneShot(AS.clip);
             MuzzleFlash.Stop();
             // Recoil duration shrinks with fire rate, e.g. 0.25 / 5 = 0.05.
-            WC.Shoot((.25f / fireRate));
+            WC.Shoot(.25f / fireRate);
             feedback.text = gunName + " (" + AmmoLeft + " / " + ClipSize + ")";
             // Stopping and restarting the muzzle flash after a short wait restarts it on every
             // shot.
@@ -183,8 +183,7 @@ public class Gun : MonoBehaviour
 
                 if (Physics.Raycast(FpsCam.transform.position, direction * Vector3.forward, out hit, Mathf.Infinity, layerMask))
                 {
-                    string Info = hit.transform.name;
-                    Debug.Log(Info);
+                    Debug.Log(hit.transform.name);
 
                     if (hit.transform.tag == "DamageSystem")
                     {
@@ -241,9 +240,7 @@ public class Gun : MonoBehaviour
             {
                 AS.pitch = Random.Range(.9f, 1.1f);
                 AS.PlayOneShot(AS.clip);
-                Transform target = hit.transform;
-                string Info = hit.transform.name;
-                Debug.Log(Info);
+                Debug.Log(hit.transform.name);
                 
                 if(hit.transform.tag == "DamageSystem")
                 {
